@@ -140,6 +140,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
 
         string stackc = "";
         ConsoleCallFormatPhase phase = ConsoleCallFormatPhase.PRE_REGISTER_OR_GO;
+        StringComparison casing = console.IgnoreCasing ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 
         // Counts dots to find which part of the call is being typed; e.g. "Player.Rigid" gives
         // phase COMPONENTS and "Player.Rigidbody2D.Add" gives METHODS.
@@ -174,9 +175,9 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
                 MethodInfo[] methodsInfos = script.GetType().GetMethods();
                 foreach (var method in methodsInfos)
                 {
-                    // Matching is a case-sensitive prefix test on the text before the first
-                    // separator.
-                    if (method.Name.StartsWith(name))
+                    // Matching is a prefix test on the text before the first separator, ignoring
+                    // case while IgnoreCasing is on.
+                    if (method.Name.StartsWith(name, casing))
                     {
                         ParameterInfo[] parameterInfo = method.GetParameters();
                         string[] methodParams = Interstellar_Console_Lite.ToColoredString(parameterInfo);
@@ -187,7 +188,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
                 FieldInfo[] fieldInfos = script.GetType().GetFields();
                 foreach (var field in fieldInfos)
                 {
-                    if (field.Name.StartsWith(name))
+                    if (field.Name.StartsWith(name, casing))
                     {
                         possibleOptions.Add(new(field.Name, null, AutoCompleteType.FIELD));
                     }
@@ -200,7 +201,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
 
             foreach (var go in gos)
             {
-                if (go.name.StartsWith(name))
+                if (go.name.StartsWith(name, casing))
                 {
                     possibleOptions.Add(new(go.name, null, AutoCompleteType.GAMEOBJECTS));
                 }
@@ -222,7 +223,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
 
             foreach (Component component in comp)
             {
-                if (component.GetType().Name.StartsWith(Seperated[1]))
+                if (component.GetType().Name.StartsWith(Seperated[1], casing))
                 {
                     possibleOptions.Add(new(component.GetType().Name, null, AutoCompleteType.COMPONENT));
                 }
@@ -252,7 +253,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
             {
                 foreach (var method in methodInfos)
                 {
-                    if (method.Name.StartsWith(Seperated[i]))
+                    if (method.Name.StartsWith(Seperated[i], casing))
                     {
                         ParameterInfo[] parameterInfo = method.GetParameters();
                         string[] methodParams = Interstellar_Console_Lite.ToColoredString(parameterInfo);
@@ -262,7 +263,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
 
                 foreach (var field in fieldInfos)
                 {
-                    if (field.Name.StartsWith(Seperated[i]))
+                    if (field.Name.StartsWith(Seperated[i], casing))
                     {
                         possibleOptions.Add(new(field.Name, null, AutoCompleteType.FIELD));
                     }

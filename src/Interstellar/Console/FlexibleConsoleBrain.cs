@@ -10,6 +10,23 @@ namespace Interstellar.Console
         METHOD,
     }
 
+    /// <summary>
+    /// One suggestion of the autocomplete: only methods carry a parameter list.
+    /// </summary>
+    public class AutoCompleteOption
+    {
+        public string completeText;
+        public string[] parameter;
+        public AutoCompleteType type;
+
+        public AutoCompleteOption(string completeText, string[] parameter, AutoCompleteType type)
+        {
+            this.completeText = completeText;
+            this.parameter = parameter;
+            this.type = type;
+        }
+    }
+
     public enum ConsoleCallFormatPhase
     {
         PRE_REGISTER_OR_GO,
