@@ -25,7 +25,6 @@ public static class Program
     public static void Main()
     {
         StartGame();
-        Press(Keyboard.current.backquoteKey);
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
         {

@@ -236,8 +236,8 @@ public class Interstellar_Console_Lite : MonoBehaviour
             value = flag;
         else if (type == typeof(GameObject))
             value = GameObject.Find(word);
-        else if (typeof(Component).IsAssignableFrom(type) && GameObject.Find(word) != null)
-            value = GameObject.Find(word).GetComponent(type);
+        else if (typeof(Component).IsAssignableFrom(type) && GameObject.Find(word) is GameObject found)
+            value = found.GetComponent(type);
         return value != null;
     }
 }

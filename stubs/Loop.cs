@@ -101,7 +101,7 @@ namespace UnityEngine
         /// </summary>
         private static MonoBehaviour[] Scripts()
         {
-            return SceneManager.Objects().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<MonoBehaviour>()
+            return SceneManager.ActiveComponents().OfType<MonoBehaviour>()
                 .OrderBy(script => script.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToArray();
         }
     }

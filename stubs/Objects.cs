@@ -54,7 +54,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject root = (target as GameObject ?? ((Component)target).gameObject).transform.Root.gameObject;
+            GameObject root = ((GameObject)target).transform.Root.gameObject;
             root.transform.Detach();
             root.home = SceneManager.dontDestroyOnLoad;
             root.home.roots.Add(root);
@@ -83,12 +83,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Objects, or components, on active objects of the loaded scenes.
+        /// The active objects of the loaded scenes.
         /// </summary>
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object
         {
-            GameObject[] active = SceneManager.Objects().Where(go => go.activeInHierarchy).ToArray();
-            return active.OfType<T>().Concat(active.SelectMany(go => go.components).OfType<T>()).ToArray();
+            return SceneManager.Objects().Where(go => go.activeInHierarchy).OfType<T>().ToArray();
         }
     }
 

@@ -51,7 +51,7 @@ namespace UnityEngine
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
-            foreach (BoxCollider box in SceneManager.Objects().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<BoxCollider>())
+            foreach (BoxCollider box in SceneManager.ActiveComponents().OfType<BoxCollider>())
             {
                 Bounds b = box.bounds;
                 float near = 0;

@@ -209,7 +209,7 @@ namespace UnityEngine
         internal static void Simulate(float step)
         {
             Collider2D[] colliders = Colliders(~0).ToArray();
-            foreach (Rigidbody2D body in SceneManager.Objects().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<Rigidbody2D>().ToArray())
+            foreach (Rigidbody2D body in SceneManager.ActiveComponents().OfType<Rigidbody2D>().ToArray())
             {
                 body.Step(step, colliders);
             }
@@ -250,8 +250,7 @@ namespace UnityEngine
 
         private static IEnumerable<Collider2D> Colliders(int layerMask)
         {
-            return SceneManager.Objects().Where(go => go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
-                .SelectMany(go => go.components).OfType<Collider2D>().Where(collider => collider.enabled);
+            return SceneManager.ActiveComponents().OfType<Collider2D>().Where(collider => collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0);
         }
 
         private static IEnumerable<(Vector2 a, Vector2 b)> Edges(Vector2[] outline)

@@ -106,6 +106,14 @@ namespace UnityEngine.SceneManagement
             return GetActiveScene().GetRootGameObjects().Concat(dontDestroyOnLoad.roots.ToArray()).SelectMany(root => Tree(root.transform));
         }
 
+        /// <summary>
+        /// The components of the active objects, in the order of Objects.
+        /// </summary>
+        internal static IEnumerable<Component> ActiveComponents()
+        {
+            return Objects().Where(go => go.activeInHierarchy).SelectMany(go => go.components);
+        }
+
         internal static void Clear()
         {
             buildList.Clear();
