@@ -175,6 +175,7 @@ public class InterstellarConsoleUtils : MonoBehaviour
 
             foreach (GameObject go in dont.GetRootGameObjects())
             {
+                Debug.Log(go.name);
                 GetChild(1, go.transform);
             }
             Debug.Log("--------------");

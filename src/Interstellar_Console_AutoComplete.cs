@@ -46,6 +46,9 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
 
     private void OnSelectingDifferentButton(int value)
     {
+        // With no suggestion buttons there is nothing to select.
+        if (buttons.Count == 0) return;
+
         // Past the last entry wraps to the first and scrolls to the top; below zero wraps to the
         // last and scrolls to the bottom.
         if (value > buttons.Count - 1)
@@ -65,9 +68,6 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
             selectedAutoComplete = value;
         }
 
-
-        // With no suggestion buttons the index becomes 0 or -1, and indexing the empty list
-        // throws.
         buttons[selectedAutoComplete].Select();
     }
 
@@ -116,8 +116,9 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
             SelectedAutoComplete++;
         }
 
-        // Check if a key is pressed, in this case shift + enter
-        if (Keyboard.current.enterKey.isPressed && Keyboard.current.leftShiftKey.isPressed)
+        // Check if a key is pressed, in this case shift + enter, once per press and only while a
+        // suggestion stands at the index
+        if (Keyboard.current.enterKey.wasPressedThisFrame && Keyboard.current.leftShiftKey.isPressed && SelectedAutoComplete < buttons.Count)
         {
             indexAutoCompleteActive = false;
             buttons[SelectedAutoComplete].onClick.Invoke();
@@ -134,9 +135,8 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
         List<AutoCompleteOption> possibleOptions = new();
         // Old suggestions are removed before the length check so short input leaves an empty list.
         ClearRecomendet();
-        if (currentText.Length <= 2) return;
-
         buttons.Clear();
+        if (currentText.Length <= 2) return;
 
         string stackc = "";
         ConsoleCallFormatPhase phase = ConsoleCallFormatPhase.PRE_REGISTER_OR_GO;

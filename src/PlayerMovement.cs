@@ -475,8 +475,9 @@ public class PlayerMovement : MonoBehaviour
         // slows down the player in the air, to enable controls after exiting a wall jump and use DoMovementBlocking
         if (MovementInput.x == 0)
         {
-            // A constant drag of deccelRate against the current direction, independent of speed.
-            float movement = -Mathf.Sign(rb.linearVelocityX) * deccelRate;
+            // A constant drag of deccelRate against the current direction, independent of speed,
+            // and none at rest.
+            float movement = -System.Math.Sign(rb.linearVelocityX) * deccelRate;
             rb.AddForce(Vector2.right * movement);
         }
     }
@@ -486,28 +487,28 @@ public class PlayerMovement : MonoBehaviour
 
     /// <summary>
     /// Each timer advances once per FixedUpdate and ends when its count reaches the limit, so a
-    /// limit of 0 or 1 ends on the first tick. Velocity save and coyote time neither count nor end
+    /// limit of 0 or 1 ends on the first tick. Velocity save and coyote time end on the first tick
     /// while their Do flag is off.
     /// </summary>
     private void UpdateTicks()
     {
         // velocity save timer
-        if (velocitySave && DoVelocitySave)
+        if (velocitySave)
         {
             velocitySaveTicks++;
 
-            if (velocitySaveTicks >= internalVelocitySaveTimeFrameLimit)
+            if (velocitySaveTicks >= internalVelocitySaveTimeFrameLimit || !DoVelocitySave)
             {
                 velocitySave = false;
             }
         }
 
         // Coyoute time timer
-        if (CoyoteTime && DoCoyoteTime)
+        if (CoyoteTime)
         {
             CoyoteTimeTicks++;
 
-            if (CoyoteTimeTicks >= internalCoyoteTimeFrameLimit)
+            if (CoyoteTimeTicks >= internalCoyoteTimeFrameLimit || !DoCoyoteTime)
             {
                 CoyoteTime = false;
                 OnGround = false;

@@ -93,7 +93,8 @@ public class ConsoleTests : IDisposable
         Assert.StartsWith("List Gameobjects\n--------------\nMain Camera\nPlayer\n-Stats\n--stat\n", tree);
         Assert.EndsWith("TeleportPoints\n-Spawn\n-Ledge\n-SlopeTop\nConsole\n-Panel\n--Input\n--AutoComplete\n---Content\n--------------\n", tree);
         Assert.StartsWith("--------------\nMain Camera\nPlayer\n", Type("ListGo"));
-        Assert.Equal("List dont destroy on load\n--------------\n--------------\n", Type("LSD"));
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("Music"));
+        Assert.Equal("List dont destroy on load\n--------------\nMusic\n--------------\n", Type("LSD"));
         Assert.Equal("List Scenes\n--------------\nMain\n--------------\n", Type("LSScenes"));
     }
 
@@ -225,6 +226,16 @@ public class ConsoleTests : IDisposable
         list.GetChild(0).GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Player.PlayerMovement.", input.text);
         Assert.Equal(input.text.Length, input.caretPosition);
+
+        // With no suggestion, or none at the chosen index, the keys choose and accept nothing.
+        Suggestions("Rep");
+        PressShifted(Keyboard.current.enterKey);
+        Suggestions("Pl");
+        PressShifted(Keyboard.current.rightArrowKey);
+        Program.Press(Keyboard.current.upArrowKey);
+        PressShifted(Keyboard.current.enterKey);
+        Assert.Equal("Pl", input.text);
+        Assert.DoesNotContain(LogType.Exception, logTypes);
     }
 
     [Fact]
@@ -243,9 +254,14 @@ public class ConsoleTests : IDisposable
         return GameObject.Find("Content").transform.Cast<Transform>().Select(entry => entry.GetComponent<TMP_Text>().text).ToArray();
     }
 
+    /// <summary>
+    /// Held for two frames, as a key press lasts more than one.
+    /// </summary>
     static void PressShifted(KeyControl key)
     {
         Keyboard.current.leftShiftKey.isPressed = true;
+        key.isPressed = true;
+        EngineLoop.Frame();
         Program.Press(key);
         Keyboard.current.leftShiftKey.isPressed = false;
     }

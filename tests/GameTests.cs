@@ -66,16 +66,26 @@ public class GameTests
     [Fact]
     public void CoyoteTimeKeepsTheGroundForAFewTicksAfterWalkingOffAnEdge()
     {
-        player.transform.position = GameObject.Find("Ledge").transform.position;
-        actions["movement"].Perform(1);
-        for (int i = 0; i < 100 && player.Speed.y >= 0; i++)
+        void WalkOffTheLedge()
         {
-            EngineLoop.Frame();
+            player.transform.position = GameObject.Find("Ledge").transform.position;
+            body.linearVelocity = Vector2.zero;
+            actions["movement"].Perform(1);
+            for (int i = 0; i < 100 && player.Speed.y >= 0; i++)
+            {
+                EngineLoop.Frame();
+            }
         }
 
+        WalkOffTheLedge();
         Frames(4);
         Assert.True(player.OnGround);
         Assert.True(player.transform.position.y < 0.4f);
+        Frames(2);
+        Assert.False(player.OnGround);
+
+        player.DoCoyoteTime = false;
+        WalkOffTheLedge();
         Frames(2);
         Assert.False(player.OnGround);
     }
@@ -117,6 +127,14 @@ public class GameTests
 
         Frames(80);
         Assert.InRange(player.Speed.x, 0.2f, walking / 2);
+
+        // With velocity save off, walking takes over again after a boosted slide.
+        actions["slide"].Cancel();
+        player.DoVelocitySave = false;
+        actions["slide"].Perform();
+        actions["slide"].Cancel();
+        Frames(50);
+        Assert.InRange(player.Speed.x, player.MovementSpeed - 0.1f, player.MovementSpeed);
     }
 
     [Fact]
