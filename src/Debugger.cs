@@ -7,9 +7,9 @@ public class Debugger : MonoBehaviour
     /**
     * Print ToConsole <Message>
     */
-    public void Printt(string lul)
+    public void Printt(string message)
     {
-        Debug.Log(lul);
+        Debug.Log(message);
     }
 
     /**
@@ -19,7 +19,7 @@ public class Debugger : MonoBehaviour
     public void Repeat(int amount, string message)
     {
         // Zero or a negative amount logs nothing.
-        for (int w = 0; w < amount; w++)
+        for (int i = 0; i < amount; i++)
         {
             Debug.Log(message);
         }
