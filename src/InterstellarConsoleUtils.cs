@@ -41,20 +41,20 @@ public class InterstellarConsoleUtils : MonoBehaviour
     {
         // Prints every registered script's public fields and declared public instance methods,
         // each followed by a separator line.
-        foreach (MonoBehaviour d in Interstellar_Console_Lite.Instance.PreRegisteredScript)
+        foreach (MonoBehaviour script in Interstellar_Console_Lite.Instance.PreRegisteredScript)
         {
-            MonoBehaviour.print(d.GetType().Name);
-            foreach (FieldInfo field in d.GetType().GetFields())
+            MonoBehaviour.print(script.GetType().Name);
+            foreach (FieldInfo field in script.GetType().GetFields())
             {
                 string fieldType = Interstellar_Console_Lite.ToColoredString(field.FieldType);
                 MonoBehaviour.print(field.Name + " " + fieldType);
 
             }
             // DeclaredOnly keeps inherited MonoBehaviour members out of the listing.
-            foreach (MethodInfo met in d.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            foreach (MethodInfo method in script.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
-                string[] colored_method_params = Interstellar_Console_Lite.ToColoredString(met.GetParameters());
-                MonoBehaviour.print(met.Name + " " + string.Concat(colored_method_params));
+                string[] colored_method_params = Interstellar_Console_Lite.ToColoredString(method.GetParameters());
+                MonoBehaviour.print(method.Name + " " + string.Concat(colored_method_params));
             }
             MonoBehaviour.print("------------------------------");
         }
@@ -139,13 +139,14 @@ public class InterstellarConsoleUtils : MonoBehaviour
     {
         Debug.Log("--------------");
 
-        // Only root objects are taken here; GetChild walks the rest with one dash per depth level.
-        GameObject[] data = SceneManager.GetActiveScene().GetRootGameObjects().ToArray();
+        // Only root objects are taken here; LogChildren walks the rest with one dash per depth
+        // level.
+        GameObject[] data = SceneManager.GetActiveScene().GetRootGameObjects();
 
         foreach (GameObject go in data)
         {
             Debug.Log(go.name);
-            GetChild(1, go.transform);
+            LogChildren(1, go.transform);
         }
         Debug.Log("--------------");
     }
@@ -166,17 +167,17 @@ public class InterstellarConsoleUtils : MonoBehaviour
             // that scene, since it cannot be looked up directly.
             temp = new GameObject();
             DontDestroyOnLoad(temp);
-            Scene dont = temp.scene;
+            Scene dontDestroyOnLoadScene = temp.scene;
             // Destroyed before listing so the probe object does not show up in the output.
             DestroyImmediate(temp);
             temp = null;
 
             Debug.Log("--------------");
 
-            foreach (GameObject go in dont.GetRootGameObjects())
+            foreach (GameObject go in dontDestroyOnLoadScene.GetRootGameObjects())
             {
                 Debug.Log(go.name);
-                GetChild(1, go.transform);
+                LogChildren(1, go.transform);
             }
             Debug.Log("--------------");
         }
@@ -198,11 +199,11 @@ public class InterstellarConsoleUtils : MonoBehaviour
         int sceneCount = SceneManager.sceneCountInBuildSettings;
 
         Debug.Log("--------------");
-        for (int d = 0; d < sceneCount; d++)
+        for (int buildIndex = 0; buildIndex < sceneCount; buildIndex++)
         {
             // Build settings hold full asset paths; only the bare scene name is printed, e.g.
             // "Assets/Scenes/Main.unity" prints "Main".
-            Debug.Log(Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(d)));
+            Debug.Log(Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(buildIndex)));
         }
         Debug.Log("--------------");
     }
@@ -225,21 +226,21 @@ public class InterstellarConsoleUtils : MonoBehaviour
         SceneManager.LoadScene(index);
     }
 
-    private void GetChild(int count, Transform go)
+    private void LogChildren(int depth, Transform parent)
     {
-        foreach (Transform child in go)
+        foreach (Transform child in parent)
         {
             // Skips any object named like the console text so the console's own UI, and everything
             // under it, stays out of the listing.
             if (child.name == ConsoleContent.name) continue;
             string space = "";
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < depth; i++)
             {
                 space += "-";
             }
             Debug.Log(space + child.name);
 
-            GetChild(count + 1, child);
+            LogChildren(depth + 1, child);
         }
     }
 
@@ -252,9 +253,9 @@ public class InterstellarConsoleUtils : MonoBehaviour
         // components must sit on one GameObject.
         List<MonoBehaviour> allConsole = GetComponent<Interstellar_Console_Lite>().PreRegisteredScript;
 
-        foreach (MonoBehaviour go in allConsole)
+        foreach (MonoBehaviour script in allConsole)
         {
-            Debug.Log("<color=\"blue\"> " + go.GetType().Name);
+            Debug.Log("<color=\"blue\"> " + script.GetType().Name);
         }
     }
 
