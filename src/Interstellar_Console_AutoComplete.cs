@@ -138,20 +138,17 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
         buttons.Clear();
         if (currentText.Length <= 2) return;
 
-        string stackc = "";
         ConsoleCallFormatPhase phase = ConsoleCallFormatPhase.PRE_REGISTER_OR_GO;
         StringComparison casing = console.IgnoreCasing ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 
         // Counts dots to find which part of the call is being typed; e.g. "Player.Rigid" gives
         // phase COMPONENTS and "Player.Rigidbody2D.Add" gives METHODS.
-        foreach (var d in currentText)
+        foreach (var character in currentText)
         {
-            if (d == '.')
+            if (character == '.')
             {
                 phase++;
-                continue;
             }
-            stackc += d;
         }
 
         // Three or more dots still count as METHODS.
