@@ -291,7 +291,7 @@ public class PlayerMovement : MonoBehaviour
     {
         // Scale is reset to exactly (±1, 1, 1); wall jumps and the wall probe use localScale.x as
         // a unit direction.
-        Vector3 dir = new((should == true) ? 1 : -1, 1, 1);
+        Vector3 dir = new(should ? 1 : -1, 1, 1);
         transform.localScale = dir;
     }
 
@@ -458,10 +458,10 @@ public class PlayerMovement : MonoBehaviour
         // Steering only runs while |v + input * MovementSpeed| - 2 <= MovementSpeed. With input 1
         // and MovementSpeed 13, v = 2 passes (15 - 2 = 13) but v = 3 does not, while speed against
         // the input passes up to 28.
-        float currentSpeed = (curSpeed + MovementInput.x * MovementSpeed);
+        float speedWithInput = (curSpeed + MovementInput.x * MovementSpeed);
 
         // caps the speed at the current Speed
-        if (MovementInput.x != 0 && (Mathf.Abs(currentSpeed) - 2f) <= MovementSpeed)
+        if (MovementInput.x != 0 && (Mathf.Abs(speedWithInput) - 2f) <= MovementSpeed)
         {
             float targetVelocityX = MovementInput.x * MovementSpeed;
             float velDif = targetVelocityX - rb.linearVelocity.x;
@@ -593,13 +593,13 @@ public class PlayerMovement : MonoBehaviour
         // Edge Errors could occur, that may need addressing in very weird cases idk 0.o 
 
         // Sets the origin for the check
-        Vector3 minabs = ownCollider.bounds.min + new Vector3(.03f, .1f, 0);
+        Vector3 areaTopLeft = ownCollider.bounds.min + new Vector3(.03f, .1f, 0);
         // The area spans x 0.03 to 0.7 from the collider's left edge and y from 0.1 above to 0.1
         // below its bottom.
-        Vector3 minRel = ownCollider.bounds.min + new Vector3(.7f, -.1f, 0);
+        Vector3 areaBottomRight = ownCollider.bounds.min + new Vector3(.7f, -.1f, 0);
 
         // Ground Check
-        Collider2D col = Physics2D.OverlapArea(minabs, minRel, ignorePlayerLayer);
+        Collider2D col = Physics2D.OverlapArea(areaTopLeft, areaBottomRight, ignorePlayerLayer);
 
         // Visual
         Debug.DrawLine(ownCollider.bounds.min, ownCollider.bounds.min + new Vector3(0.7f, 0, 0), Color.magenta);
