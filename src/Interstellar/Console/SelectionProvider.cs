@@ -251,11 +251,11 @@ namespace Interstellar.Console
             if (singleResult)
             {
                 //Detect point of collision closest to the camera.
-                Physics.Raycast(ray, out RaycastHit tempRay, RayRange);
+                Physics.Raycast(ray, out RaycastHit singleHit, RayRange);
 
                 // Raycast leaves a default hit with a null collider when nothing is struck, so
                 // that case becomes an empty array and the loop never reads a missing collider.
-                rayhit = tempRay.collider == null ? Array.Empty<RaycastHit>() : new []{tempRay};
+                rayhit = singleHit.collider == null ? Array.Empty<RaycastHit>() : new []{singleHit};
             }
             else
             {
