@@ -8,11 +8,11 @@ public class GameUtils : MonoBehaviour
     /**
     * TeleportTo Object with Parameter Name
     */
-    public void TpTo(string gameObject)
+    public void TpTo(string objectName)
     {
         // Moves the player onto the first active object found with this exact name; the player
         // keeps its rotation and parent.
-        player.transform.position = GameObject.Find(gameObject).transform.position;
+        player.transform.position = GameObject.Find(objectName).transform.position;
     }
 
     public void TP(int child)
