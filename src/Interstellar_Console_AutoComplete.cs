@@ -152,7 +152,7 @@ public class Interstellar_Console_AutoComplete : MonoBehaviour
         }
 
         // Three or more dots still count as METHODS.
-        phase = (ConsoleCallFormatPhase)Math.Clamp((int)phase, 0, 2);
+        phase = (ConsoleCallFormatPhase)Math.Clamp((int)phase, 0, (int)ConsoleCallFormatPhase.METHODS);
 
         if (!Interstellar_Console_Lite.FormatInputString(currentText, out string name, out string secondPart)) {
             return;
